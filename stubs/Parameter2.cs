@@ -13,16 +13,17 @@ namespace Lornevia.CommonAndInterfaces.Interop.Parameter2
 
     public class ParameterServer : IParameterServer
     {
-        private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
-        private readonly Dictionary<string, List<Action<object>>> _subscribers =
-            new Dictionary<string, List<Action<object>>>();
+        private readonly Dictionary<Tuple<string, string>, object> _values =
+            new Dictionary<Tuple<string, string>, object>();
+        private readonly Dictionary<Tuple<string, string>, List<Action<object>>> _subscribers =
+            new Dictionary<Tuple<string, string>, List<Action<object>>>();
 
-        private static string Key(string serverApplication, string parameterName)
+        private static Tuple<string, string> Key(string serverApplication, string parameterName)
         {
-            return serverApplication + "/" + parameterName;
+            return Tuple.Create(serverApplication, parameterName);
         }
 
-        private List<Action<object>> SubscribersOf(string key)
+        private List<Action<object>> SubscribersOf(Tuple<string, string> key)
         {
             List<Action<object>> list;
             if (!_subscribers.TryGetValue(key, out list))
@@ -38,7 +39,7 @@ namespace Lornevia.CommonAndInterfaces.Interop.Parameter2
         /// </summary>
         public void SetValue(string serverApplication, string parameterName, object value)
         {
-            string key = Key(serverApplication, parameterName);
+            Tuple<string, string> key = Key(serverApplication, parameterName);
             _values[key] = value;
             foreach (Action<object> onValue in SubscribersOf(key).ToArray())
             {
@@ -51,7 +52,7 @@ namespace Lornevia.CommonAndInterfaces.Interop.Parameter2
         /// </summary>
         public void Subscribe(string serverApplication, string parameterName, Action<object> onValue)
         {
-            string key = Key(serverApplication, parameterName);
+            Tuple<string, string> key = Key(serverApplication, parameterName);
             SubscribersOf(key).Add(onValue);
             object value;
             if (_values.TryGetValue(key, out value))
