@@ -50,9 +50,9 @@ namespace Lornevia.MenuManagement
                 _disableList.AddRange(attr.InnerText.Split(';'));
             }
 
-            // Only "Auto" selects the remote source. "Local" and any other value both read the
-            // parameter locally.
-            switch (parameterNode.Attributes["location"].InnerText)
+            // Only "Auto" selects the remote source. "Local", any other value and a missing
+            // attribute all read the parameter locally.
+            switch (XmlHelpers.GetAttribute(parameterNode, "location", "Local"))
             {
                 case "Auto":
                     _useRemote = true;

@@ -101,9 +101,10 @@ namespace Lornevia.MenuManagement
                 // The main assembly must embed its menu as the resource
                 // "Lornevia.MenuManagement.Menu.xml".
                 Stream s = ass.GetManifestResourceStream("Lornevia.MenuManagement.Menu.xml");
-                var reader = new StreamReader(s);
-                LoadXml(reader.ReadToEnd());
-                reader.Close();
+                using (var reader = new StreamReader(s))
+                {
+                    LoadXml(reader.ReadToEnd());
+                }
                 // Includes are resolved only below the "SOS" root element.
                 AddIncludes(SelectSingleNode(MenuXmlKey.LorneviaOperatingSystem));
             }
@@ -247,6 +248,11 @@ namespace Lornevia.MenuManagement
             catch (XmlException xmlEx)
             {
                 MsgLog.LogExMessage("Error while substituting include xml file: " + fileName, xmlEx, MessageType.Warning, true);
+            }
+            catch (IndexOutOfRangeException idxEx)
+            {
+                // A text without ':' names no file; the include is skipped and stays in the tree.
+                MsgLog.LogExMessage("Include xml text has no ':' before the file name: " + includeNode.InnerText, idxEx, MessageType.Warning, true);
             }
 
             return returnNode;

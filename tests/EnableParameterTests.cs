@@ -28,7 +28,8 @@ namespace Lornevia.MenuManagement
         private EnableParameter Create(string location, int index)
         {
             var doc = new XmlDocument();
-            doc.LoadXml("<EnableParameter name=\"Mode\" location=\"" + location + "\" disabled=\"0;3\" />");
+            doc.LoadXml("<EnableParameter name=\"Mode\"" + (location == null ? "" : " location=\"" + location + "\"") +
+                        " disabled=\"0;3\" />");
             var enableParameter = new EnableParameter(doc.DocumentElement, _locator, index);
             enableParameter.Advice(this);
             return enableParameter;
@@ -51,12 +52,13 @@ namespace Lornevia.MenuManagement
         {
             Create("Auto", 1);
             Create("Local", 2);
+            Create(null, 3);
             _server.SetValue("Remote", "Mode", 0);
             _sources.ActiveSource = "Remote";
             _server.SetValue("Local", "Mode", 3);
             _server.SetValue("Local", "Mode", 1);
 
-            Assert.Equal(new[] { "101 on", "102 on", "101 off", "102 off", "102 on" }, _events);
+            Assert.Equal(new[] { "101 on", "102 on", "103 on", "101 off", "102 off", "103 off", "102 on", "103 on" }, _events);
         }
     }
 }

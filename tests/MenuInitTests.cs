@@ -32,6 +32,7 @@ namespace Lornevia.MenuManagement
                 "<LevelOne name=\"extra\"><Button name=\"included\" /></LevelOne>" +
                 "<IncludeXML assembly=\"Lornevia.MenuManagement.Tests\" run=\"debug\">Fragment/LevelOne:Extra</IncludeXML>" +
                 "<IncludeXML assembly=\"Lornevia.MenuManagement.Tests\">Fragment/LevelOne:Missing</IncludeXML>" +
+                "<IncludeXML assembly=\"Lornevia.MenuManagement.Tests\">Fragment/LevelOne</IncludeXML>" +
                 "</SOS>",
                 menu.OuterXml);
         }
